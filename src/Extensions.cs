@@ -28,7 +28,7 @@ namespace ExtensionMethods {
     /// a.anyOf(new string[]{ "Hello", "World" });
     /// </summary>
     public static bool
-    anyOf<T>(this T x, T[] list) {
+    anyOf<T>(this T x, params T[] list) {
       return Array.Exists(list, (T n) => {
         return n.Equals(x);
       });

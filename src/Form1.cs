@@ -1017,8 +1017,8 @@ namespace Launcher {
         #region backup
         private static string getAutoBackupFolder() {
             var path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), "backup");
-            if (path.EndsWith("\\") == false) {
-                path += "\\";
+            if (path.EndsWith(Path.DirectorySeparatorChar.ToString()) == false) {
+                path += Path.DirectorySeparatorChar;
             }
             return path;
         }
@@ -1082,7 +1082,7 @@ namespace Launcher {
                         continue;
                     }
                     var dirname = file.Substring(folder.Length);
-                    var strs = dirname.Split('\\');
+                    var strs = dirname.Split(Path.DirectorySeparatorChar);
                     if (strs.Length != 3) {
                         continue;
                     }
@@ -2178,6 +2178,7 @@ namespace Launcher {
             toolStripStatusLabel1.Text = toolStripStatusLabelDebug.Text = "";
             labelSelectingGroup.Text = "";
             treeViewGroup.Nodes[0].Tag = new GroupInfo();
+            treeViewGroup.Nodes[0].Name = treeViewGroup.Nodes[0].Text;
             listViewCmd.Tag = treeViewGroup.Nodes[0];
             contextMenuStripMain.Renderer = new ContextMenuRenderer(Color.Red);
             contextMenuStripTV.Renderer = new ContextMenuRenderer(Color.Purple);
@@ -2214,6 +2215,9 @@ namespace Launcher {
         }
 
         private void Form1_Shown(object sender, EventArgs e) {
+            if (_mainForm == this) {
+                return;
+            }
             _mainForm = this;
             ExtensionMethods.MyExtensions.debugLogging("Form1_Shown start");
             treeViewGroup.SelectedNode = null;

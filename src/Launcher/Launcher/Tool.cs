@@ -392,6 +392,33 @@ namespace Launcher
 }
 namespace Shell32
 {
+	/// <summary>Definition of <see cref = "Shell" /></summary>
+	[ComImport]
+	[Guid("286E6F1B-7113-4355-9562-96B7E9D64C54")]
+	[CoClass(typeof(ShellClass))]
+	public interface Shell
+	{
+		void _VtblGap1_2();
+		[return :MarshalAs(UnmanagedType.Interface)]
+		[DispId(1610743810)]
+		Folder NameSpace([MarshalAs(UnmanagedType.Struct)][In] object vDir);
+	}
+
+	[ComImport]
+	[Guid("13709620-C279-11CE-A49E-444553540000")]
+	public class ShellClass
+	{
+	}
+
+	[ComImport]
+	[Guid("88A05C00-F000-11CE-8350-444553540000")]
+	public interface ShellLinkObject
+	{
+		string Path { [return :MarshalAs(UnmanagedType.BStr)]
+			[DispId(1610743808)]
+			get;}
+	}
+
 	/// <summary>Definition of <see cref = "Folder" /></summary>
 	[ComImport]
 	[DefaultMember("Title")]
@@ -417,6 +444,16 @@ namespace Shell32
 }
 namespace WindowsMessage
 {
+	/// <summary>
+	/// window messages
+	/// </summary>
+	public enum WMS : uint
+	{
+		WM_WINDOWPOSCHANGING = 0x0046,
+		WM_WINDOWPOSCHANGED = 0x0047,
+		WM_SYSCOMMAND = 0x0112,
+	}
+
 	/// <summary>
 	/// system command massages,for use with WM_SYSCOMMAND messages
 	/// </summary>
