@@ -2298,6 +2298,7 @@ namespace Launcher {
                 }
             }
             _mainForm = null;
+            notifyIcon1.Visible = false;
             deleteAutoBackup();
             saveConfig();
             e.Cancel = false;
@@ -2682,7 +2683,11 @@ namespace Launcher {
             if (groupinfo != null) {
                 groupinfo.Dispose();
             }
+            var parent = groupnode.Parent;
             groupnode.Remove();
+            if (treeViewGroup.SelectedNode == null) {
+                treeViewGroup.SelectedNode = parent;
+            }
             postUpdate(true);
         }
         private void expandToolStripMenuItem_Click(object sender, EventArgs e) {

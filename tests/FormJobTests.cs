@@ -65,6 +65,21 @@ namespace Launcher.Tests {
                 tree.SelectedNode = node;
                 Call(form, "deleteGroupMenuItem_Click", null, EventArgs.Empty);
                 Assert.Equal(new[] { "NewGroup", "NewGroup1" }, Root(form).Nodes.Cast<TreeNode>().Select(n => n.Name));
+                tree.SelectedNode = Root(form).Nodes[1];
+                Call(form, "deleteGroupMenuItem_Click", null, EventArgs.Empty);
+                Assert.Same(Root(form), tree.SelectedNode);
+                Assert.Same(Root(form), Field<ListView>(form, "listViewCmd").Tag);
+            });
+        }
+
+        [Fact]
+        public void ExitHidesTheTrayIcon() {
+            With(form => {
+                var cancelled = true;
+                form.FormClosing += (s, e) => cancelled = e.Cancel;
+                Call(form, "exitToolStripMenuItem_Click", null, EventArgs.Empty);
+                Assert.False(cancelled);
+                Assert.False(Field<NotifyIcon>(form, "notifyIcon1").Visible);
             });
         }
 
