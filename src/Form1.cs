@@ -976,7 +976,7 @@ namespace Launcher {
                         info.Dispose();
                         StatusBar(global::Launcher.Resource1.MsgLoaded);
                         GC.Collect();
-                        postUpdate(false);
+                        postUpdate(flag);
                     }
                 }
             } catch (Exception ex) {
@@ -2293,8 +2293,9 @@ namespace Launcher {
                     e.Cancel = true;
                     return;
                 }
-                if (res == DialogResult.Yes) {
-                    SaveSettings();
+                if (res == DialogResult.Yes && !SaveSettings()) {
+                    e.Cancel = true;
+                    return;
                 }
             }
             _mainForm = null;
@@ -3217,6 +3218,9 @@ namespace Launcher {
         }
 
         public void StatusBar(string msg = "", Color? color = null) {
+            if (!IsHandleCreated) {
+                return;
+            }
             this.BeginInvoke(new MethodInvoker(() => {
                 if (color.HasValue) {
                     System.Media.SystemSounds.Beep.Play();

@@ -81,6 +81,25 @@ namespace Launcher.Tests {
                 Assert.False(cancelled);
                 Assert.False(Field<NotifyIcon>(form, "notifyIcon1").Visible);
             });
+            With(form => {
+                AddGroup(form, Root(form));
+                var cancelled = false;
+                form.FormClosing += (s, e) => cancelled = e.Cancel;
+                var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                timer.Tick += (s, e) => {
+                    var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                    if (box != null) {
+                        timer.Dispose();
+                        box.DialogResult = DialogResult.Yes;
+                    }
+                };
+                timer.Start();
+                using (File.Open(LauncherSerializeInfo.getSaveFilename(), FileMode.Create, FileAccess.Write, FileShare.None)) {
+                    Call(form, "exitToolStripMenuItem_Click", null, EventArgs.Empty);
+                }
+                Assert.True(cancelled);
+                Assert.True(Directory.Exists(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "backup")));
+            });
         }
 
         [Fact]
@@ -220,8 +239,10 @@ namespace Launcher.Tests {
                 Call(form, "contextMenuStripLoadBackup_Opening", menu, new CancelEventArgs());
                 var item = menu.Items.OfType<ToolStripMenuItem>().Single(i => !(i.Tag is string));
                 Assert.StartsWith(Resource1.OpeAppendGroup + " ", item.Text);
+                Call(form, "postUpdate", false, null);
                 Call(form, "contextMenuStripLoadBackup_Click", item, EventArgs.Empty);
                 Assert.Equal("(Root)[" + a + " |]", Dump(Root(form).TreeView.Nodes));
+                Assert.True((bool)Call(form, "isUpdated"));
             });
         }
 
@@ -273,6 +294,8 @@ namespace Launcher.Tests {
                 Assert.True(form.TopMost);
                 Assert.Equal("保存", Field<Button>(form, "buttonSave").Text);
             });
+            File.WriteAllText(LauncherConfig.getSaveFilename(), "<");
+            With(form => Assert.False(form.TopMost));
         }
 
         [Fact]

@@ -283,7 +283,14 @@ namespace Launcher
 			catch (Exception ex)
 			{
 				MyExtensions.debugLogging($"Exception {ex}");
-				IntPtr hwnd = proc.Handle;
+				IntPtr hwnd = IntPtr.Zero;
+				try
+				{
+					hwnd = proc.Handle;
+				}
+				catch (Exception)
+				{
+				}
 				if (hwnd == IntPtr.Zero)
 				{
 					hwnd = hProc = PINVOKE.OpenProcess((uint)(PROCESS_ACCESS.PROCESS_QUERY_INFORMATION | PROCESS_ACCESS.PROCESS_VM_READ),
@@ -426,6 +433,7 @@ namespace Shell32
 	[Guid("BBCBDE60-C3FF-11CE-8350-444553540000")]
 	public interface Folder
 	{
+		void _VtblGap1_5();
 		[return :MarshalAs(UnmanagedType.Interface)]
 		[DispId(1610743813)]
 		FolderItem ParseName([MarshalAs(UnmanagedType.BStr)][In] string bName);
@@ -437,6 +445,7 @@ namespace Shell32
 	[Guid("FAC32C80-CBE4-11CE-8350-444553540000")]
 	public interface FolderItem
 	{
+		void _VtblGap1_5();
 		object GetLink { [return :MarshalAs(UnmanagedType.IDispatch)]
 			[DispId(1610743813)]
 			get;}
