@@ -400,13 +400,13 @@ namespace Launcher {
                 return false;
             }
             var roothight = treeViewGroup.Nodes[0].Bounds.Height;
-            var vsv = treeViewGroup.ClientRectangle.Height < roothight;
-            if (vsv) {
+            var tooShort = treeViewGroup.ClientRectangle.Height < roothight;
+            if (tooShort) {
                 return false;
             }
             var pt = treeViewGroup.PointToClient(pos);
-            var flag = pt.Y < roothight;
-            if (flag) {
+            var scrollUp = pt.Y < roothight;
+            if (scrollUp) {
                 if (_timerScrollTV == null) {
                     _timerScrollTV = new DelayTimer(300);
                 }
@@ -429,7 +429,7 @@ namespace Launcher {
             if (node == null) {
                 return false;
             }
-            node = (flag == true) ? node.PrevVisibleNode : node.NextVisibleNode;
+            node = (scrollUp == true) ? node.PrevVisibleNode : node.NextVisibleNode;
             if (node == null) {
                 return false;
             }
@@ -485,11 +485,11 @@ namespace Launcher {
             if (node == null) {
                 return;
             }
-            var groupinfo0 = node.Tag as GroupInfo;
-            if (groupinfo0 == null) {
+            var groupinfo = node.Tag as GroupInfo;
+            if (groupinfo == null) {
                 return;
             }
-            node.Tag = groupinfo0.Clone();
+            node.Tag = groupinfo.Clone();
             foreach (TreeNode n in node.Nodes) {
                 deepCloneTreeNodeRecursive(n);
             }
@@ -760,22 +760,22 @@ namespace Launcher {
             }
             var cultureNames = System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.AllCultures).OfType<System.Globalization.CultureInfo>().Select(cul => cul.Name.ToLower()).ToList();
             foreach (var fn in files) {
-                var na = Path.GetDirectoryName(fn);
-                if (na.IsNullOrWhiteSpace()) {
+                var cultureDir = Path.GetDirectoryName(fn);
+                if (cultureDir.IsNullOrWhiteSpace()) {
                     continue;
                 }
-                if (dir != Path.GetDirectoryName(na)) {
+                if (dir != Path.GetDirectoryName(cultureDir)) {
                     continue;
                 }
-                var na2 = Path.GetFileName(na);
-                if (na2.IsNullOrWhiteSpace()) {
+                var cultureName = Path.GetFileName(cultureDir);
+                if (cultureName.IsNullOrWhiteSpace()) {
                     continue;
                 }
-                if (!cultureNames.Contains(na2.ToLower())) {
+                if (!cultureNames.Contains(cultureName.ToLower())) {
                     continue;
                 }
                 try {
-                    var cu = System.Globalization.CultureInfo.GetCultureInfo(na2);
+                    var cu = System.Globalization.CultureInfo.GetCultureInfo(cultureName);
                     if (cu == null) {
                         continue;
                     }
@@ -924,8 +924,8 @@ namespace Launcher {
                 using (new DebugTime()) {
                     StatusBar("Loading settings...");
 
-                    var flag = !file.IsNullOrWhiteSpace();
-                    if (!flag && isUpdated()) {
+                    var isBackupFile = !file.IsNullOrWhiteSpace();
+                    if (!isBackupFile && isUpdated()) {
                         var res = MessageBox.Show(this, global::Launcher.Resource1.MsgDiscardConfirm, Path.GetFileNameWithoutExtension(Application.ExecutablePath) + global::Launcher.Resource1.MsgBoxConfirm, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2);
                         if (res == DialogResult.Cancel) {
                             StatusBar(global::Launcher.Resource1.MsgCanceled);
@@ -933,7 +933,7 @@ namespace Launcher {
                         }
                     }
 
-                    if (!flag) {
+                    if (!isBackupFile) {
                         file = LauncherSerializeInfo.getSaveFilename();
                     }
                     treeViewGroup.Nodes[0].Nodes.Clear();
@@ -976,7 +976,7 @@ namespace Launcher {
                         info.Dispose();
                         StatusBar(global::Launcher.Resource1.MsgLoaded);
                         GC.Collect();
-                        postUpdate(flag);
+                        postUpdate(isBackupFile);
                     }
                 }
             } catch (Exception ex) {
@@ -2653,10 +2653,10 @@ namespace Launcher {
 
         private void contextMenuStripTV_Opening(object sender, CancelEventArgs e) {
             StatusBar();
-            var flag = (treeViewGroup.SelectedNode != null) && (treeViewGroup.SelectedNode != treeViewGroup.Nodes[0]);
+            var isGroupSelected = (treeViewGroup.SelectedNode != null) && (treeViewGroup.SelectedNode != treeViewGroup.Nodes[0]);
             addGroupToolStripMenuItem.Enabled = true;
-            editGroupEToolStripMenuItem.Enabled = flag;
-            deleteGrroupRToolStripMenuItem.Enabled = flag;
+            editGroupEToolStripMenuItem.Enabled = isGroupSelected;
+            deleteGrroupRToolStripMenuItem.Enabled = isGroupSelected;
             expandToolStripMenuItem.Enabled = treeViewGroup.SelectedNode != null && (0 < treeViewGroup.SelectedNode.Nodes.Count);
             e.Cancel = false;
         }
