@@ -178,13 +178,13 @@ namespace Launcher.Tests {
         [InlineData(0x0001u, "(Unknown)")]
         [InlineData(0x10000u, "(Reserved by the system)")]
         public void MessageNames(uint msg, string name) {
-            Assert.Equal(name, SUB.GetName(msg));
+            Assert.Equal(name, MessageName.GetName(msg));
         }
 
         [Fact]
         public void RegisteredMessagesAreNamedByTheClipboardFormat() {
             foreach (var msg in new[] { 0xC000u, 0xFFFFu }) {
-                Assert.Equal(SUB.GetRegisteredMessageName(msg), SUB.GetName(msg));
+                Assert.Equal(MessageName.GetRegisteredMessageName(msg), MessageName.GetName(msg));
             }
         }
 

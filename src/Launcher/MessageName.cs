@@ -27,7 +27,7 @@ namespace WindowsMessage  // System Tray Messenger
         }
     }
 
-    public static class SUB
+    public static class MessageName
     {
         private static Dictionary<string, WMS> _wms = null;
         private static Dictionary<uint, string> _cacheWM = new Dictionary<uint, string>();

@@ -103,7 +103,7 @@ namespace Launcher
         {
             if (fullpath.IsNullOrWhiteSpace()) return null;
 
-            Func<string, System.Drawing.Icon> fe = (path) => PINVOKE.GetIcon(path, true);
+            Func<string, System.Drawing.Icon> getFileIcon = (path) => PINVOKE.GetIcon(path, true);
 
             Func<string, string, Func<string, Icon>, Icon> getIcon = (path, key, func) =>
             {
@@ -151,13 +151,13 @@ namespace Launcher
 				{
 					string ext = Path.GetExtension(fullpath);
 					if (ext.Equals(".exe", StringComparison.OrdinalIgnoreCase))
-						retIcon = getIcon(fullpath , fullpath , fe);
+						retIcon = getIcon(fullpath , fullpath , getFileIcon);
 					else if (ext.Equals(".lnk", StringComparison.OrdinalIgnoreCase))
 					{
 						var shortCut = GetShortCut(fullpath).ToLower();
 						ext = Path.GetExtension(shortCut);
 						if (ext.Equals(".exe", StringComparison.OrdinalIgnoreCase))
-							retIcon = getIcon(fullpath , $"shortCut<{shortCut}>", fe);
+							retIcon = getIcon(fullpath , $"shortCut<{shortCut}>", getFileIcon);
 						else if (System.IO.Directory.Exists(shortCut))
 							retIcon = Icon.ExtractAssociatedIcon(fullpath);
 						else if (ext.IsNullOrWhiteSpace() == false)
