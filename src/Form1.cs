@@ -74,20 +74,20 @@ namespace Launcher {
 
         private void Form1_DragEnter(object sender, DragEventArgs e) {
             e.Effect = e.Data.GetDataPresent(DataFormats.FileDrop) ? DragDropEffects.Copy : DragDropEffects.None;
-            DropTargetWrappaer.DragEnter((Control)sender, e);
+            DropTargetWrappaer.DragEnter(sender, e);
             DebugTime.debugPrintThreadId();
         }
 
         private void Form1_DragOver(object sender, DragEventArgs e) {
-            DropTargetWrappaer.DragOver((Control)sender, e);
+            DropTargetWrappaer.DragOver(sender, e);
         }
 
         private void Form1_DragLeave(object sender, EventArgs e) {
-            DropTargetWrappaer.DragLeave((Control)sender, e);
+            DropTargetWrappaer.DragLeave(sender, e);
         }
 
         private void Form1_DragDrop(object sender, DragEventArgs e) {
-            DropTargetWrappaer.DragDrop((Control)sender, e);
+            DropTargetWrappaer.DragDrop(sender, e);
             if (e.Data.GetDataPresent(DataFormats.FileDrop) == false) {
                 return;
             }
@@ -153,7 +153,7 @@ namespace Launcher {
                     return;
                 }
             } finally {
-                DropTargetWrappaer.DragEnter((Control)sender, e);
+                DropTargetWrappaer.DragEnter(sender, e);
             }
         }
 
@@ -214,17 +214,17 @@ namespace Launcher {
                     }
                 }
             } finally {
-                DropTargetWrappaer.DragOver((Control)sender, e);
+                DropTargetWrappaer.DragOver(sender, e);
             }
         }
         private void listViewCmd_DragLeave(object sender, EventArgs e) {
-            DropTargetWrappaer.DragLeave((Control)sender, e);
+            DropTargetWrappaer.DragLeave(sender, e);
             listViewCmd.InsertionMark.Index = -1;
         }
 
         private void listViewCmd_DragDrop(object sender, DragEventArgs e) {
             StatusBar();
-            DropTargetWrappaer.DragDrop((Control)sender, e);
+            DropTargetWrappaer.DragDrop(sender, e);
             int index = listViewCmd.InsertionMark.Index;
             if (index < 0) {
                 return;
@@ -318,7 +318,7 @@ namespace Launcher {
 
         private void treeViewGroup_DragEnter(object sender, DragEventArgs e) {
             e.Effect = DragDropEffects.None;
-            DropTargetWrappaer.DragEnter((Control)sender, e);
+            DropTargetWrappaer.DragEnter(sender, e);
             initDropTreeView();
         }
 
@@ -362,7 +362,7 @@ namespace Launcher {
             e.Effect = DragDropEffects.None;
             var dstGroupNode = getDestinationNode(new Point(e.X, e.Y));
             if (dstGroupNode == null) {
-                DropTargetWrappaer.DragOver((Control)sender, e);
+                DropTargetWrappaer.DragOver(sender, e);
                 return;
             }
             try {
@@ -386,7 +386,7 @@ namespace Launcher {
                 ExtensionMethods.MyExtensions.debugLogging("Exception " + ex);
             } finally {
                 highlightDragOverOnTV(dstGroupNode);
-                DropTargetWrappaer.DragOver((Control)sender, e);
+                DropTargetWrappaer.DragOver(sender, e);
             }
         }
         private void initDropTreeView() {
@@ -469,7 +469,7 @@ namespace Launcher {
         }
 
         private void treeViewGroup_DragLeave(object sender, EventArgs e) {
-            DropTargetWrappaer.DragLeave((Control)sender, e);
+            DropTargetWrappaer.DragLeave(sender, e);
             cancelHighlight();
         }
 
@@ -505,7 +505,7 @@ namespace Launcher {
 
         private void treeViewGroup_DragDrop(object sender, DragEventArgs e) {
             StatusBar();
-            DropTargetWrappaer.DragDrop((Control)sender, e);
+            DropTargetWrappaer.DragDrop(sender, e);
             var dstGroupNode = getDestinationNode(new Point(e.X, e.Y));
             if (dstGroupNode == null) {
                 return;
@@ -520,7 +520,7 @@ namespace Launcher {
                     if (srcGroupNode == null) {
                         return;
                     }
-                    var srcGroupInfo = (srcGroupNode).Tag as GroupInfo;
+                    var srcGroupInfo = srcGroupNode.Tag as GroupInfo;
                     if (srcGroupInfo == null) {
                         return;
                     }
@@ -1862,7 +1862,7 @@ namespace Launcher {
                 if (menuitem.HasDropDownItems == false) {
                     continue;
                 }
-                var ret = searchMenuItemLaunchMenu(tsic, ((ToolStripDropDownItem)menuitem).DropDownItems);
+                var ret = searchMenuItemLaunchMenu(tsic, menuitem.DropDownItems);
                 if (ret != null) {
                     return ret;
                 }
@@ -1948,7 +1948,7 @@ namespace Launcher {
                 if (menuitem.HasDropDownItems == false) {
                     continue;
                 }
-                var ret = searchCommandLaunchMenu(command, ((ToolStripDropDownItem)menuitem).DropDownItems);
+                var ret = searchCommandLaunchMenu(command, menuitem.DropDownItems);
                 if (ret != null) {
                     return ret;
                 }
@@ -1995,12 +1995,12 @@ namespace Launcher {
                     continue;
                 }
                 if (menugroupinfo == groupinfo) {
-                    return ((ToolStripDropDownItem)menuitem).DropDownItems;
+                    return menuitem.DropDownItems;
                 }
                 if (menuitem.HasDropDownItems == false) {
                     continue;
                 }
-                var result = searchGroupLaunchMenu(groupinfo, ((ToolStripDropDownItem)menuitem).DropDownItems);
+                var result = searchGroupLaunchMenu(groupinfo, menuitem.DropDownItems);
                 if (result != null) {
                     return result;
                 }

@@ -195,18 +195,7 @@ namespace WindowsMessage  // System Tray Messenger
         {
             if (m.LParam == IntPtr.Zero) return null;
             if (m.Msg != 0x46 && m.Msg != 0x47) return null;  // WM_WINDOWPOSCHANGING=0x46, WM_WINDOWPOSCHANGED=0x47
-            var wp = (WINDOWPOS)Marshal.PtrToStructure(m.LParam, typeof(WINDOWPOS));
-
-            return new WINDOWPOS()
-            {
-                hwnd = wp.hwnd,
-                hwndInsertAfter = wp.hwndInsertAfter,
-                x = wp.x,
-                y = wp.y,
-                cx = wp.cx,
-                cy = wp.cy,
-                flags = wp.flags
-            };
+            return (WINDOWPOS)Marshal.PtrToStructure(m.LParam, typeof(WINDOWPOS));
         }
 
 

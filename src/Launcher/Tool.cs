@@ -88,7 +88,7 @@ namespace Launcher
             Shell32.Folder dir = shl.NameSpace(pathDir);
             Shell32.FolderItem itm = dir.ParseName(pathName);
             if (itm == null )return "";
-            Shell32.ShellLinkObject lnk = (Shell32.ShellLinkObject)(dynamic)itm.GetLink;
+            Shell32.ShellLinkObject lnk = (Shell32.ShellLinkObject)itm.GetLink;
             string target = lnk.Path;
             return target;
         }
@@ -348,7 +348,6 @@ namespace Launcher
 			if (t0 == null) return;
 
 			Interlocked.Decrement(ref DebugTime.Count);
-			var tt = getTimeSpan();
 
 			t0 = null;
 		}
