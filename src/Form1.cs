@@ -2717,7 +2717,7 @@ namespace Launcher {
                 StatusBar(global::Launcher.Resource1.ErrorRootGroup, Color.Red);
                 return;
             }
-            setTreeViewLabelMaxlen(treeViewGroup, 20);
+            setTreeViewLabelMaxlen(treeViewGroup, GroupInfo.groupNameMaxlen);
             treeViewGroup.SelectedNode = e.Node;
             return;
         }

@@ -194,7 +194,7 @@ namespace WindowsMessage  // System Tray Messenger
         public static WINDOWPOS? GetWINDOWPOS(Message m)
         {
             if (m.LParam == IntPtr.Zero) return null;
-            if (m.Msg != 0x46 && m.Msg != 0x47) return null;  // WM_WINDOWPOSCHANGING=0x46, WM_WINDOWPOSCHANGED=0x47
+            if (m.Msg != (int)WMS.WM_WINDOWPOSCHANGING && m.Msg != (int)WMS.WM_WINDOWPOSCHANGED) return null;
             return (WINDOWPOS)Marshal.PtrToStructure(m.LParam, typeof(WINDOWPOS));
         }
 
