@@ -283,26 +283,26 @@ namespace Launcher
 			catch (Exception ex)
 			{
 				MyExtensions.debugLogging($"Exception {ex}");
-				IntPtr hwnd = IntPtr.Zero;
+				IntPtr hProcess = IntPtr.Zero;
 				try
 				{
-					hwnd = proc.Handle;
+					hProcess = proc.Handle;
 				}
 				catch (Exception)
 				{
 				}
-				if (hwnd == IntPtr.Zero)
+				if (hProcess == IntPtr.Zero)
 				{
-					hwnd = hProc = PINVOKE.OpenProcess((uint)(PROCESS_ACCESS.PROCESS_QUERY_INFORMATION | PROCESS_ACCESS.PROCESS_VM_READ),
+					hProcess = hProc = PINVOKE.OpenProcess((uint)(PROCESS_ACCESS.PROCESS_QUERY_INFORMATION | PROCESS_ACCESS.PROCESS_VM_READ),
 						false,
 						pid);
 
-					if (hwnd == IntPtr.Zero)
+					if (hProcess == IntPtr.Zero)
 						return ret;
 
 				}
 				var sb = new StringBuilder(4000);
-				if (PINVOKE.GetModuleFileNameEx(hwnd, IntPtr.Zero, sb, sb.Capacity) > 0)
+				if (PINVOKE.GetModuleFileNameEx(hProcess, IntPtr.Zero, sb, sb.Capacity) > 0)
 				{
 					ret = sb.ToString();
 				}
