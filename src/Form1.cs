@@ -47,7 +47,10 @@ namespace Launcher {
         public bool _updateFlag = false;
         private static string __dateFormatAutoBackupFilename = "yyyyMMdd HHmmss";
         private static Func<Icon, Size, Image> resizeIcon = (Icon icon, Size size) => {
-            return new Bitmap(new Icon(icon, size).ToBitmap(), size);
+            using (var sizedIcon = new Icon(icon, size))
+            using (var bitmap = sizedIcon.ToBitmap()) {
+                return new Bitmap(bitmap, size);
+            }
         };
         private Func<ListView, bool> isContinuousSelecting = (ListView lv) => {
             return (lv.SelectedIndices.Count == 1)
@@ -1087,7 +1090,7 @@ namespace Launcher {
                         continue;
                     }
                     var dateA = Path.GetFileNameWithoutExtension(file);
-                    dateA = dateA.Substring(dateA.IndexOf('2'), __dateFormatAutoBackupFilename.Length);
+                    dateA = dateA.Substring(Path.GetFileNameWithoutExtension(Application.ExecutablePath).Length + 1, __dateFormatAutoBackupFilename.Length);
                     if (dateA.IsNullOrWhiteSpace()) {
                         continue;
                     }
