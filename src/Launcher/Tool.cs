@@ -264,12 +264,17 @@ namespace Launcher
 			{
 				proc = Process.GetProcessById(pid);
 				if (proc == null) return ret;
-				if (proc.HasExited) return ret;
+				if (proc.HasExited)
+				{
+					proc.Dispose();
+					return ret;
+				}
 			}
 			catch(Exception ex)
 			{
 				MyExtensions.debugLogging("GetProcessById Exception " + ex.GetType().FullName + " " + ex.Message);
 				MyExtensions.debugLogging("GetProcessById Exception MainWindowTitle " + (proc == null ? "(null)" : proc.MainWindowTitle));
+				proc?.Dispose();
 				return ret;
 			}
 
@@ -310,6 +315,7 @@ namespace Launcher
 			finally
 			{
 				if (hProc != IntPtr.Zero) PINVOKE.CloseHandle(hProc);
+				proc.Dispose();
 
 			}
 
