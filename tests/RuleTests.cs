@@ -182,6 +182,18 @@ namespace Launcher.Tests {
         }
 
         [Fact]
+        public void DebugStringOfAWindowPositionMessageShowsTheWholePointer() {
+            var pos = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+            try {
+                System.Runtime.InteropServices.Marshal.StructureToPtr(new MessageName.WINDOWPOS(), pos, false);
+                var text = MessageName.GetDebugString(Message.Create(IntPtr.Zero, (int)WMS.WM_WINDOWPOSCHANGED, IntPtr.Zero, pos));
+                Assert.EndsWith(" " + pos.ToInt64() + "(0x" + pos.ToInt64().ToString("x") + ")", text);
+            } finally {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(pos);
+            }
+        }
+
+        [Fact]
         public void RegisteredMessagesAreNamedByTheClipboardFormat() {
             foreach (var msg in new[] { 0xC000u, 0xFFFFu }) {
                 Assert.Equal(MessageName.GetRegisteredMessageName(msg), MessageName.GetName(msg));

@@ -9,7 +9,7 @@ using System.Linq;
 namespace WindowsMessage  // System Tray Messenger
 {
     [System.Security.Permissions.SecurityPermissionAttribute(System.Security.Permissions.SecurityAction.LinkDemand, Flags = System.Security.Permissions.SecurityPermissionFlag.UnmanagedCode)]
-    public class MessageWatcher : IMessageFilter
+    public class MessageWatcher : IMessageFilter, IDisposable
     {
         // Implement IMessageFilter
         public bool PreFilterMessage(ref Message m)
@@ -21,7 +21,7 @@ namespace WindowsMessage  // System Tray Messenger
         {
             Application.AddMessageFilter(this);
         }
-        ~MessageWatcher()
+        public void Dispose()
         {
             Application.RemoveMessageFilter(this);
         }
@@ -143,8 +143,8 @@ namespace WindowsMessage  // System Tray Messenger
             return GetName((uint)m.Msg)
                      + " "
                      + m.Msg + " (0x" + m.Msg.ToString("x") + ")"
-                     + " WParam=" + extra1 + " " + ((uint)(int)m.WParam) + "(0x" + ((uint)(int)m.WParam).ToString("x") + ")"
-                     + " LParam=" + extra2 + " " + ((uint)(int)m.LParam) + "(0x" + ((uint)(int)m.LParam).ToString("x") + ")";
+                     + " WParam=" + extra1 + " " + ((ulong)(long)m.WParam) + "(0x" + ((ulong)(long)m.WParam).ToString("x") + ")"
+                     + " LParam=" + extra2 + " " + ((ulong)(long)m.LParam) + "(0x" + ((ulong)(long)m.LParam).ToString("x") + ")";
         }
 
         public struct WINDOWPOS
