@@ -187,7 +187,7 @@ namespace Launcher {
       if(hwnd != IntPtr.Zero) {
         text.debugLogging();
         try {
-          StringBuilder className = new StringBuilder(10);
+          StringBuilder className = new StringBuilder(256);
           PINVOKE.GetClassName(hwnd, className, className.Capacity);
           ("hwnd " + hwnd + " title " + Utils.getHwndText(hwnd) +
            " class " + className +
