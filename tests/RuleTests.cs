@@ -183,7 +183,7 @@ namespace Launcher.Tests {
 
         [Fact]
         public void DebugStringOfAWindowPositionMessageShowsTheWholePointer() {
-            var pos = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+            var pos = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(MessageName.WINDOWPOS)));
             try {
                 System.Runtime.InteropServices.Marshal.StructureToPtr(new MessageName.WINDOWPOS(), pos, false);
                 var text = MessageName.GetDebugString(Message.Create(IntPtr.Zero, (int)WMS.WM_WINDOWPOSCHANGED, IntPtr.Zero, pos));
